@@ -73,6 +73,6 @@ public class ProxyTests
 		File.WriteAllText(Path.Combine(dir, "ProxyDllTemplate.tpl"), "not C#");
 		var bad = Run(dir);
 		Assert.NotEqual(0, bad.Exit);
-		Assert.Contains("Failed to compile assembly from source", bad.Err);
+		Assert.Contains("Failed to compile assembly from source!", bad.Err);
 	}
 }
