@@ -3,18 +3,27 @@ using System.Diagnostics;
 using System.IO;
 using Xunit;
 
-public class ProxyTests
+public class ProxyTests : IDisposable
 {
 	const string Dll = "16985cdf2f5042a7ac46787afd7159a8_Proxy.dll";
 	const string Names = " RStO12_Tafel_3_Zeile_4_V2020_1 16985cdf2f5042a7ac46787afd7159a8 13.0.1361.0";
 
+	readonly System.Collections.Generic.List<string> dirs = new();
+
+	public void Dispose()
+	{
+		foreach (string dir in dirs)
+			Directory.Delete(dir, true);
+	}
+
 	// A copy of the built host folder (stubs/Host/bin/<configuration>/net48), with no proxy compiled yet.
-	static string FreshHost()
+	string FreshHost()
 	{
 		var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
 		string host = Path.Combine(output.Parent.Parent.Parent.Parent.FullName, "stubs", "Host", "bin", output.Parent.Name, "net48");
 		string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
+		dirs.Add(dir);
 		foreach (string file in Directory.GetFiles(host))
 			if (!Path.GetFileName(file).StartsWith(Dll))
 				File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
