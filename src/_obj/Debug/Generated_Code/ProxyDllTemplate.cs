@@ -93,10 +93,10 @@ namespace Subassembly
 			_compileParas.GenerateExecutable = false;
 			using (var _codeDomProvider = new Microsoft.CSharp.CSharpCodeProvider())
 			{
-				var _comiplerResult = _codeDomProvider.CompileAssemblyFromSource(_compileParas, sourceCodes);
-				if (_comiplerResult.Errors.HasErrors)
+				var _compilerResult = _codeDomProvider.CompileAssemblyFromSource(_compileParas, sourceCodes);
+				if (_compilerResult.Errors.HasErrors)
 				{
-					throw (new System.ApplicationException("Failed to compile assembly from source!" + _comiplerResult.Errors.ToString()));
+					throw (new System.ApplicationException("Failed to compile assembly from source!" + _compilerResult.Errors.ToString()));
 				}
 			}
 		}
